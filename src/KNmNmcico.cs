@@ -75,11 +75,9 @@ namespace KNmNcicoBD
             }
             catch (TimeoutException te)
             {
+                // The server may have applied the delta already, so it is not sent again.
                 InicializaServer();
-                mensaje = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (mensaje == null)
-                    return DBNull.Value;
-                return mensaje;
+                throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -283,8 +281,8 @@ namespace KNmNcicoBD
             Set_Appserver(g_valueA, g_valueB);
             // InicializaServer reconnects with the last endpoint values and replays the last login
             // input. ProgramLogin returns 0 on a channel or timeout failure, so only a return of 1
-            // raises here, and a failed login is not surfaced at this point. The retried call that
-            // follows then runs on the new channel.
+            // raises here, and a failed login is not surfaced at this point. A call that is retried
+            // then runs on the new channel.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -296,8 +294,9 @@ namespace KNmNcicoBD
             // a failure.
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the previous one. Only the newest
-            // channel is closed by Dispose.
+            // Each call aborts the previous channel before replacing it. Dispose closes the newest.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKNmNcicoWCF>(valueA, valueB).Channel;
         }
         void OnChannelFaulted(Object sender, EventArgs e)
@@ -563,12 +562,9 @@ namespace KNmNcicoBD
             }
             catch (TimeoutException te)
             {
+                // The server may have run the statement already, so it is not sent again.
                 InicializaServer();
-                object[] pData_in = (object[])pDataIN;
-                object[] pData_out;
-                int valor = com.EjecutarSQL(pData_in, out pData_out, out pStError);
-                pDataOUT = pData_out;
-                return valor;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using Xunit;
 
@@ -49,6 +51,15 @@ namespace KNmNcicoBD.Tests
             object datos;
             string error;
             Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+        }
+
+        // Detiene el registro del servidor, y con él la llamada, más de lo que kn espera la respuesta.
+        void Detener()
+        {
+            ((IContextChannel)typeof(KNmNcico).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kn)).OperationTimeout = TimeSpan.FromSeconds(1);
+            ManualResetEvent tomada = new ManualResetEvent(false);
+            new Thread(() => { lock (Console.Out) { tomada.Set(); Thread.Sleep(2500); } }).Start();
+            tomada.WaitOne();
         }
 
         void Reiniciar()
@@ -185,15 +196,34 @@ namespace KNmNcicoBD.Tests
             int errores, cuenta;
             object datos, owner = null, parametros = DBNull.Value;
             string error;
+            // Mono da la sesión caída como tiempo vencido: AS_ApplyUpdates y EjecutarSQL reconectan sin repetir.
             Reiniciar();
+            Assert.Throws<COMException>(() => kn.AS_ApplyUpdates("reconexion", new object[] { "r" }, 0, out errores, ref owner));
             Assert.Equal(DBNull.Value, kn.AS_ApplyUpdates("reconexion", new object[] { "r" }, 0, out errores, ref owner));
             Reiniciar();
             Assert.Equal(new object[] { "r" }, kn.AS_GetRecords("reconexion", 0, out cuenta, 0, "", ref parametros, ref owner));
             Reiniciar();
+            Assert.Throws<COMException>(() => kn.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Assert.Equal(0, kn.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Reiniciar();
             Assert.Equal(0, kn.Progreso(new object[] { 7 }, out datos, out error));
             Assert.Equal(new object[] { 7 }, datos);
+        }
+
+        [Fact]
+        public void TiempoVencido_NoRepiteLoQueElServidorHace()
+        {
+            Entrar(kn);
+            int errores, cuenta;
+            object datos, owner = null, parametros = "";
+            string error;
+            Detener();
+            Assert.Throws<COMException>(() => kn.AS_ApplyUpdates("vencido", new object[] { "v" }, 0, out errores, ref owner));
+            Assert.Equal(new object[] { "v" }, kn.AS_GetRecords("vencido", 0, out cuenta, 0, "", ref parametros, ref owner));
+            Detener();
+            Assert.Throws<COMException>(() => kn.EjecutarSQL(new object[] { "UPDATE t" }, out datos, out error));
+            kn.BuscarFechaServidor();
+            Assert.Single(salida.ToString().Split('\n'), l => l.StartsWith("EjecutarSQL"));
         }
 
         [Fact]
