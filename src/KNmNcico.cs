@@ -615,11 +615,6 @@ namespace KNmNcicoBD
             object[] pData_in;
             int valor;
             object[] pData_out;
-            object[] pData_out2;
-            int valor2;
-            object[] pData_in2;
-            object[] pData_out3;
-            int valor3;
 
             try
             {
@@ -637,21 +632,21 @@ namespace KNmNcicoBD
                 // The retry reuses the same input after a re-login. A progress query that already
                 // reached the server before the failure may therefore be sent twice.
                 InicializaServer();
-                pData_in2 = (object[])pDataIn;
-                valor2 = com.Progreso(pData_in2, out pData_out2, out pStError);
-                pDataOut = pData_out2;
+                pData_in = (object[])pDataIn;
+                valor = com.Progreso(pData_in, out pData_out, out pStError);
+                pDataOut = pData_out;
                   
-                return valor2;
+                return valor;
 
             }
             catch (TimeoutException te)
             {
                 InicializaServer();
-                pData_in2 = (object[])pDataIn;
-                valor3 = com.Progreso(pData_in2, out pData_out3, out pStError);
-                pDataOut = pData_out3;
+                pData_in = (object[])pDataIn;
+                valor = com.Progreso(pData_in, out pData_out, out pStError);
+                pDataOut = pData_out;
                   
-                return valor3;
+                return valor;
             }
             catch (Exception ex)
             {
