@@ -62,7 +62,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 // A broken channel gets one reconnect, re-login and retry. If the retry fails, its
                 // exception is thrown from inside this catch block, so the later handlers below do
@@ -96,7 +96,7 @@ namespace KNmNcicoBD
             object[] ParamsX;
             // The channel contract needs object[]. A single value, for example an integer 5, is
             // sent as a one-element array { 5 }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 ParamsX = (object[])Params;
             else
             {
@@ -115,14 +115,14 @@ namespace KNmNcicoBD
             { 
                 throw new COMException(fe.Message); 
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 vrecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsX, ref OwnerData);
                 Params = "";
                 return vrecords;
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 vrecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamsX, ref OwnerData);
@@ -156,7 +156,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                      return com.AS_DataRequest(ProviderName, ParamsX);
@@ -179,7 +179,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -203,7 +203,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -211,7 +211,7 @@ namespace KNmNcicoBD
 
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName+Message);;
+                throw new COMException(te.GetType().FullName+Message);
             }
             catch (Exception ex)
             { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -229,7 +229,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -262,7 +262,7 @@ namespace KNmNcicoBD
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + ex.Message); ;
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
         #endregion
@@ -404,7 +404,7 @@ namespace KNmNcicoBD
         {
             try
             {
-                return (com.BuscarFechaServidor());
+                return com.BuscarFechaServidor();
 
             }
             catch (FaultException fe)
@@ -484,8 +484,7 @@ namespace KNmNcicoBD
             {
 
                 object[] pData_in = (object[])pDataIN;
-                int valor = com.GenerarRMT(pData_in);
-                return valor;
+                return com.GenerarRMT(pData_in);
 
             }
             catch (FaultException fe)
@@ -549,7 +548,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // The input is cast again because the variable from the try block is out of scope
@@ -627,7 +626,7 @@ namespace KNmNcicoBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 // The retry reuses the same input after a re-login. A progress query that already
                 // reached the server before the failure may therefore be sent twice.
@@ -639,7 +638,7 @@ namespace KNmNcicoBD
                 return valor;
 
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 pData_in = (object[])pDataIn;
